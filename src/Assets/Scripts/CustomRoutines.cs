@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace Routines
+{
+    public static class CustomRoutines
+    {
+        public static IEnumerator SlowUpdate(this MonoBehaviour gObj, Action callback, float intervalSeconds)
+        {
+            WaitForSeconds yieldInstruction = new WaitForSeconds(intervalSeconds);
+            while (true)
+            {
+                callback.Invoke();
+                yield return yieldInstruction;
+            }
+        }
+    }
+}

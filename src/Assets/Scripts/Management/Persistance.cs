@@ -1,0 +1,38 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Persistance
+{
+    
+
+    public static void Save()
+    {
+        var sf = new SaveFile(Object.FindObjectOfType<Albin>().GetComponent<Albin>(), SceneManager.GetActiveScene().name);
+        Object.FindObjectOfType<Albin>().SaveToJson();
+        using (FileStream fs = File.Open(Path.Combine(System.Environment.CurrentDirectory, "Albin.txt"), FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+        using (StreamWriter sw = new(fs))
+        {
+        }
+    }
+        
+
+    public static void Load()
+    {
+        var path = Path.Combine(System.Environment.CurrentDirectory, "Albin.txt");
+        if (!File.Exists(path))
+        {
+            return;
+        }
+        using (StreamReader sw = new(path))
+        {
+            var stats = sw.ReadToEnd();
+            JsonUtility.FromJson<SaveFile>(stats);
+        }
+    }
+
+    public static string LoadConfig()
+    {
+        return null;
+    }
+}
