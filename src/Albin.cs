@@ -348,7 +348,7 @@ public sealed class Albin : DamageableBehaviour, PlayerControls.IPlayerActions
 	{
 		if (IsGrounded())
 		{
-			canJumpAgain = false;
+			canJumpAgain = true;
 			animator.SetBool(Jumping, true);
 			foreach (var a in kossuAnimator) a.SetBool(Jumping, true);
 			rb.AddForce(new Vector2(0f, jumpForce), ForceMode2D.Impulse);

@@ -351,11 +351,6 @@ namespace UnityEngine
 
 		public static void Frame(float dt = FixedStep)
 		{
-			foreach (var b in Behaviours(true).Where(b => !b.started))
-			{
-				b.started = true;
-				Messages.Send(b, "Start");
-			}
 			_accumulator += dt * Time.timeScale;
 			while (_accumulator >= FixedStep - 1e-5f)
 			{
@@ -370,6 +365,12 @@ namespace UnityEngine
 			foreach (var b in Behaviours(false)) b.Tick();
 			Input.down.Clear();
 			SceneManager.EndFrame();
+			// Start once, before the behaviour's first update.
+			foreach (var b in Behaviours(true).Where(b => !b.started))
+			{
+				b.started = true;
+				Messages.Send(b, "Start");
+			}
 		}
 
 		public static void Run(float seconds)

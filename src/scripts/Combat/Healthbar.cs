@@ -11,6 +11,7 @@ public class Healthbar : MonoBehaviour
 
     public void UpdateHealthbar(int value, int maxHp)
     { 
+        representation.fillAmount = (float)value / maxHp;
     }
         
 }

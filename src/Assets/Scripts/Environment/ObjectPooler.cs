@@ -86,6 +86,7 @@ public class ObjectPooler : MonoBehaviour
 
     private void OnEnable()
     {
+        StopAllCoroutines();
         current = _poolDictionary[gObj.name].Peek();
         if (usePredicate)
         {

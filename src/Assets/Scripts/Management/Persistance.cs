@@ -10,9 +10,10 @@ public static class Persistance
     {
         var sf = new SaveFile(Object.FindObjectOfType<Albin>().GetComponent<Albin>(), SceneManager.GetActiveScene().name);
         Object.FindObjectOfType<Albin>().SaveToJson();
-        using (FileStream fs = File.Open(Path.Combine(System.Environment.CurrentDirectory, "Albin.txt"), FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+        using (FileStream fs = File.Open(Path.Combine(System.Environment.CurrentDirectory, "Albin.txt"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
         using (StreamWriter sw = new(fs))
         {
+            sw.Write(JsonUtility.ToJson(sf));
         }
     }
         
@@ -27,7 +28,7 @@ public static class Persistance
         using (StreamReader sw = new(path))
         {
             var stats = sw.ReadToEnd();
-            JsonUtility.FromJson<SaveFile>(stats);
+            SceneManager.LoadScene(JsonUtility.FromJson<SaveFile>(stats).scene);
         }
     }
 
