@@ -25,12 +25,12 @@ public static class Game
 		Scenes.Register();
 		// The project's physics settings: enemies pass interactables by.
 		Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Enemy"), LayerMask.NameToLayer("Interactable"));
-		Time.timeScale = 1f;
 		running = true;
 		Application.quitting -= Quit;
 		Application.quitting += Quit;
 		SceneManager.LoadScene("StartMenu");
 		Engine.Frame();
+		Time.timeScale = 1f;
 	}
 
 	private static void Quit() => running = false;

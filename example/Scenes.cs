@@ -140,7 +140,7 @@ public static class Scenes
 		Obj("Door", pooler.transform).AddComponent<Animator>().gameObject.AddComponent<DecoupledAnimator>();
 		pooler.gObj = prefab;
 		pooler.size = 3;
-		pooler.interval = 3f;
+		pooler.interval = 2f;
 		pooler.animationStartOffset = 0.5f;
 		Obj("Spawner", null, 18f, 0.5f).AddComponent<SpawnerController>().pooler = pooler;
 
