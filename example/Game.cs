@@ -54,7 +54,7 @@ public static class Game
 				var button = words[0] == "enter"
 					? EventSystem.current?.currentSelectedGameObject?.GetComponent<Button>()
 					: Object.FindObjectsByType<Button>(FindObjectsInactive.Exclude, FindObjectsSortMode.None).FirstOrDefault(b => b.name == arg);
-				if (button == null) return "no button " + arg;
+				if (button == null) return "no button " + (arg == "" ? "selected" : arg);
 				button.onClick.Invoke();
 				break;
 			case "wait" when float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds):

@@ -59,9 +59,12 @@ namespace UnityEngine.InputSystem
 		public bool enabled => Enabled.Contains(this);
 		public event Action<CallbackContext> started, performed, canceled;
 
+		// An enabled action picks up a control that is already held.
 		public void Enable()
 		{
-			if (!enabled) Enabled.Add(this);
+			if (enabled) return;
+			Enabled.Add(this);
+			if (InputSystem.State.TryGetValue(binding, out var held)) Actuate(held);
 		}
 
 		// Disabling cancels an action in progress.
@@ -105,8 +108,11 @@ namespace UnityEngine.InputSystem
 	// The plain device: a control is set by its binding path, and each enabled action bound to it fires.
 	public static class InputSystem
 	{
+		internal static readonly Dictionary<string, Vector2> State = new();
+
 		public static void Set(string path, Vector2 value)
 		{
+			State[path] = value;
 			foreach (var action in InputAction.Enabled.ToArray())
 				if (action.binding == path) action.Actuate(value);
 		}
