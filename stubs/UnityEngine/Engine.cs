@@ -73,10 +73,10 @@ namespace UnityEngine
 		public Color color = new(1f, 1f, 1f);
 	}
 
+	// Particles are not drawn.
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
+		public void Play() { }
 	}
 
 	public class AudioSource : Behaviour
