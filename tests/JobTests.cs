@@ -28,9 +28,9 @@ public class JobTests
 	}
 
 	// Walks right past the spawner's trigger and waits until an enemy is within reach.
-	private static Enemy EnemyWithin(float distance, string walk = "right")
+	private static Enemy EnemyWithin(float distance, string walk = "wait 3.4")
 	{
-		Play(walk, "wait 3.4", "stop");
+		Play("right", walk, "stop");
 		for (var i = 0; i < 400; i++)
 		{
 			var enemy = Find<Enemy>();
@@ -140,8 +140,9 @@ public class JobTests
 		Play("right", "wait 0.3", "stop", "wait 0.6", "e");
 		var station = Find<ChargingStation>();
 		Assert.True(station.drained);
-		var enemy = EnemyWithin(1.75f);
+		var enemy = EnemyWithin(1.75f, "wait 3");
 		Play("j");
+		Assert.Equal(1, enemy.health.hitpoints);
 		while (albin.health.hitpoints == 3) Play("wait 0.02");
 		Assert.Contains("AlbinHealth", Game.Screen());
 		Assert.Equal(2f / 3f, albin.health.representation.fillAmount, 3);
