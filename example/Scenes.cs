@@ -189,12 +189,11 @@ public static class Scenes
 		}
 	}
 
-	private static Collider2D Box(GameObject g, float width, float height, bool trigger)
+	private static void Box(GameObject g, float width, float height, bool trigger)
 	{
 		var box = g.AddComponent<Collider2D>();
 		box.size = new Vector2(width, height);
 		box.isTrigger = trigger;
-		return box;
 	}
 
 	private static void Solid(string name, float x, float y, float width, float height) => Box(Obj(name, null, x, y, "Ground"), width, height, false);

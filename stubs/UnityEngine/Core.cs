@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
 	public enum FindObjectsInactive { Exclude, Include }
-	public enum FindObjectsSortMode { None, InstanceID }
+	public enum FindObjectsSortMode { None }
 
 	public class Object
 	{
@@ -262,9 +262,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) => this.seconds = seconds;
@@ -276,7 +274,7 @@ namespace UnityEngine
 		public WaitUntil(Func<bool> predicate) => this.predicate = predicate;
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		private readonly Stack<IEnumerator> _stack = new();
 		private object _wait;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.InputSystem
 {
-	public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+	public enum InputActionPhase { Started, Performed, Canceled }
 
 	public class InputActionAsset : ScriptableObject
 	{
@@ -90,17 +90,17 @@ namespace UnityEngine.InputSystem
 		public readonly struct CallbackContext
 		{
 			private readonly InputAction _action;
+			private readonly InputActionPhase _phase;
 
 			internal CallbackContext(InputAction action, InputActionPhase phase)
 			{
 				_action = action;
-				this.phase = phase;
+				_phase = phase;
 			}
 
-			public InputActionPhase phase { get; }
-			public bool started => phase == InputActionPhase.Started;
-			public bool performed => phase == InputActionPhase.Performed;
-			public bool canceled => phase == InputActionPhase.Canceled;
+			public bool started => _phase == InputActionPhase.Started;
+			public bool performed => _phase == InputActionPhase.Performed;
+			public bool canceled => _phase == InputActionPhase.Canceled;
 			public TValue ReadValue<TValue>() where TValue : struct => (TValue)(object)_action._value;
 		}
 	}
