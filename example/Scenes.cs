@@ -159,9 +159,9 @@ public static class Scenes
 		input.AddComponent<InputManager>();
 
 		var images = new[] { "Forratt", "Huvudratt", "Efterratt" }.Select(n => Obj(n).AddComponent<Image>().gameObject.AddComponent<BackgroundImage>()).ToArray();
-		(images[0].fadeFrom, images[0].fadeTo) = (images[0], images[1]);
+		images[0].fadeTo = images[1];
 		(images[1].fadeFrom, images[1].fadeTo) = (images[0], images[2]);
-		(images[2].fadeFrom, images[2].fadeTo) = (images[1], images[2]);
+		images[2].fadeFrom = images[1];
 		var fader = Obj("Background").AddComponent<BackgroundCrossfader>();
 		fader.current = images[0];
 		fader.albin = albin;

@@ -255,7 +255,6 @@ public sealed class Albin : DamageableBehaviour, PlayerControls.IPlayerActions
 
 	private void OnEnable()
 	{
-		Awake();
 		_playerControls.Enable();
 	}
 

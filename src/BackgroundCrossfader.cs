@@ -25,7 +25,7 @@ public class BackgroundCrossfader : MonoBehaviour
 		}
 		else if (current.name == "Efterratt")
 		{
-			if (pos < second.position.y)
+			if (pos < second.position.y && pos >= first.position.y)
 			{
 				current = current.Crossfade(current, current.fadeFrom);
 			}

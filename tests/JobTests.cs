@@ -245,6 +245,8 @@ public class JobTests
 		Assert.Contains("selected: Resume | canvases: PauseCanvas", Play("enter"));
 		Assert.DoesNotContain("paused", Play("enter"));
 		Assert.Equal("Player", input.currentActionMap.name);
+		Play("wait 1.1", "escape", "escape");
+		Assert.True(albin.IsDamageable(), "resuming gave Albin a hit's invulnerability");
 		Play("right", "wait 0.5", "escape", "click Restart");
 		Assert.NotSame(albin, Albin);
 		Assert.Equal(0f, X);
@@ -267,6 +269,14 @@ public class JobTests
 		Assert.Equal(new[] { 0f, 0f, 1f }, images.Select(i => i.images[0].canvasRenderer.GetAlpha()));
 		Assert.Contains("background: Forratt", Play("wait 2"));
 		Assert.Equal(1f, images[0].images[0].canvasRenderer.GetAlpha());
+		Assert.Contains("background: Efterratt", Play("space", "wait 0.2", "space", "wait 0.4"));
+		var errors = new StringWriter();
+		Console.SetError(errors);
+		// Below the first height in one step, as a respawn puts him back at the spawn.
+		Albin.transform.position = new Vector3(0f, 0.5f);
+		Assert.Contains("background: Forratt", Play("wait 0.1"));
+		Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+		Assert.Equal("", errors.ToString());
 	}
 
 	[Fact]
