@@ -105,8 +105,7 @@ public sealed class Albin : DamageableBehaviour, PlayerControls.IPlayerActions
 
 	private void FixedUpdate()
 	{
-		var deltaTime = Time.deltaTime;
-		timeSinceHit += deltaTime;
+		timeSinceHit += Time.deltaTime;
 		if ((!_isFacingRight && _horizontal > 0f) || (_isFacingRight && _horizontal < 0f))
 		{
 			Flip();
@@ -180,7 +179,7 @@ public sealed class Albin : DamageableBehaviour, PlayerControls.IPlayerActions
 
 	public void Heal()
 	{
-		snapshots[0].TransitionTo((float) (health._hpMax - health.hitpoints));
+		snapshots[0].TransitionTo(health._hpMax - health.hitpoints);
 		healSoundEffect.HandleSoundEffectPlay();
 	}
 	
@@ -235,8 +234,7 @@ public sealed class Albin : DamageableBehaviour, PlayerControls.IPlayerActions
 	{
 		var boxSize = new Vector2(0.27f, 0f);
 		var pos = (Vector2) groundCheck.position;
-		var hitGround = Physics2D.OverlapArea(pos - boxSize, pos + boxSize, _excludeInteractables);
-		return hitGround;
+		return Physics2D.OverlapArea(pos - boxSize, pos + boxSize, _excludeInteractables);
 	}
 
 	private void Flip()
@@ -247,10 +245,9 @@ public sealed class Albin : DamageableBehaviour, PlayerControls.IPlayerActions
 		}
 
 		_isFacingRight = !_isFacingRight;
-		var scale = transform;
-		var localScale = scale.localScale;
+		var localScale = transform.localScale;
 		localScale.x *= -1f;
-		scale.localScale = localScale;
+		transform.localScale = localScale;
 	}
 
 	private void OnEnable()
