@@ -8,7 +8,7 @@ public static class Persistance
 
     public static void Save()
     {
-        var sf = new SaveFile(Object.FindObjectOfType<Albin>().GetComponent<Albin>(), SceneManager.GetActiveScene().name);
+        var sf = new SaveFile(Object.FindObjectOfType<Albin>(), SceneManager.GetActiveScene().name);
         Object.FindObjectOfType<Albin>().SaveToJson();
         using (FileStream fs = File.Open(Path.Combine(System.Environment.CurrentDirectory, "Albin.txt"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
         using (StreamWriter sw = new(fs))
@@ -25,9 +25,9 @@ public static class Persistance
         {
             return;
         }
-        using (StreamReader sw = new(path))
+        using (StreamReader sr = new(path))
         {
-            var stats = sw.ReadToEnd();
+            var stats = sr.ReadToEnd();
             SceneManager.LoadScene(JsonUtility.FromJson<SaveFile>(stats).scene);
         }
     }
