@@ -6,7 +6,7 @@ namespace Routines
 {
     public static class CustomRoutines
     {
-        public static IEnumerator SlowUpdate(this MonoBehaviour gObj, Action callback, float intervalSeconds)
+        public static IEnumerator SlowUpdate(this MonoBehaviour behaviour, Action callback, float intervalSeconds)
         {
             WaitForSeconds yieldInstruction = new WaitForSeconds(intervalSeconds);
             while (true)
